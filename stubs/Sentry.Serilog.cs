@@ -26,7 +26,8 @@ namespace Sentry.Serilog
         }
 
         /// <summary>
-        /// Serilog's Verbose and Debug both map to Sentry's Debug, so each level above sits one lower.
+        /// Serilog's Verbose and Debug both map to Sentry's Debug, so each level above sits one
+        /// lower.
         /// </summary>
         public void Emit(LogEvent logEvent)
         {

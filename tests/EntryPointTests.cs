@@ -59,8 +59,9 @@ public class EntryPointTests
             logger.Warning("w");
             logger.Error("e");
             logger.Error(new Exception("x"), "e");
+            logger.Fatal(new Exception("x"), "f");
         }
-        Assert.Equal(new[] { "Warn v", "Warn d", "Info 1,5", "Warn w", "Error e", "Error e Exception" }, log.Lines);
+        Assert.Equal(new[] { "Warn v", "Warn d", "Info 1,5", "Warn w", "Error e", "Error e Exception", "Error f Exception" }, log.Lines);
     }
 
     [Fact]

@@ -15,18 +15,18 @@ namespace Plugin.LogEventSinks
         }
 
         /// <summary>
-        /// Only Error and Information keep their level; Debug, Verbose, Fatal and Warning all go to
-        /// Warn.
+        /// Error and Fatal go to Error, with their exception where they have one; Information keeps
+        /// its level; Debug, Verbose and Warning all go to Warn.
         /// </summary>
         public void Emit(LogEvent logEvent)
         {
             // A null format provider renders with the current culture.
             var message = logEvent.RenderMessage(_formatProvider);
-            if (logEvent.Level == LogEventLevel.Error && logEvent.Exception != null)
+            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != null)
             {
                 PluginContext.Log.Error(message, logEvent.Exception);
             }
-            else if (logEvent.Level == LogEventLevel.Error)
+            else if (logEvent.Level >= LogEventLevel.Error)
             {
                 PluginContext.Log.Error(message);
             }
